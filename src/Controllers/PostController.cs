@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using ead_news.Models;
+
+namespace ead_news.Controllers
+{
+    public class PostController : Controller
+    {
+        private string baseUrl = "http://localhost:57108/";
+
+        private IPost i;
+        private IUser u;
+        private ITag tagRepo;
+
+        /// <summary>
+        /// Constructor for dependency injection.
+        /// </summary>
+        /// <param name="i">IPost implementation dependency</param>
+        /// <param name="u">IUser implementation dependency</param>
+        /// <param name="tagRepo">ITag implementation dependency</param>
+        public PostController(IPost i, IUser u, ITag tagRepo)
+        {
+            this.i = i;
+            this.u = u;
+            this.tagRepo = tagRepo;
+        }
+
+        /// <summary>
+        /// Gets the 'News feed' page, where all posts are listed.
+        /// </summary>
+        /// <returns>A view containing the list of posts (PostList)</returns>
+        [Authorize]
+        public ActionResult feed()
+        {
+            ViewBag.Title = "News Feed";
+
+            return View(i.GetPostList());
+        }
+
+        /// <summary>
+        /// Deletes a post, with a given ID.
+        /// </summary>
+        /// <param name="id">Post ID</param>
+        /// <returns>Redirects to the feed page.</returns>
+        [Authorize]
+        public ActionResult delete(int id)
+        {
+            i.DeletePost(id);
+
+            return RedirectToAction("feed");
+        }
+
+        /// <summary>
+        /// Gets the search results of posts with a given tag.
+        /// </summary>
+        /// <returns>A list of posts</returns>
+        [HttpPost]
+        public ActionResult searchByTag()
+        {
+            string s = Request["key"];
+            List<Post> pl = new List<Post>();
+            Tag t = new Tag();
+            bool f = false;
+
+            ViewBag.Error = false;
+
+            // posts that are liked and commented with the specific tag
+            try
+            {
+                t = tagRepo.GetTag(s);
+            }
+            catch (Exception)
+            {
+                f = true;
+                ViewBag.Error = true;
+            }
+
+            if (t == null)
+            {
+                ViewBag.Error = true;
+                f = true;
+                ViewBag.ErrorMessage = "Tag not found!";
+            }
+
+            if (!f)
+            {
+                pl = t.Posts.ToList();           
+
+                ViewBag.Tag = s;
+
+                int commentCount = 0,
+                    likeCount = 0;
+
+                foreach (Post p in pl)
+                {
+                    likeCount = likeCount + p.Likes.Count();
+                    commentCount = commentCount + p.Comments.Count();
+                }
+
+                ViewBag.Responses = commentCount;
+                ViewBag.Likes = likeCount;
+            }           
+            
+            return View(pl);
+        }
+
+        /// <summary>
+        /// Gets the search results of posts with a given tag.
+        /// </summary>
+        /// <returns>A list of posts</returns>
+        [HttpPost]
+        public JsonResult searchByTagAjax()
+        {
+            int commentCount = 0,
+                    likeCount = 0;
+
+            string s = Request["key"];
+            List<Post> pl = new List<Post>();
+            Tag t = new Tag();
+            bool f = false;
+
+            ViewBag.Error = false;
+
+            // posts that are liked and commented with the specific tag
+            try
+            {
+                t = tagRepo.GetTag(s);
+            }
+            catch (Exception)
+            {
+                f = true;
+                ViewBag.Error = true;                
+            }                       
+
+            if (t == null)
+            {
+                ViewBag.Error = true;
+                f = true;
+                ViewBag.ErrorMessage = "Tag not found!";
+            }
+
+            if (!f)
+            { 
+
+                pl = t.Posts.ToList();
+
+                ViewBag.Tag = s;
+
+                foreach (Post p in pl)
+                {
+                    likeCount = likeCount + p.Likes.Count();
+                    commentCount = commentCount + p.Comments.Count();
+                }
+
+            }
+
+            var jPosts = from x in pl select new { id = x.Id, title = x.Title, tags = from y in x.Tags select new { tag = y.Name }, date = x.Date, content = x.Content, commentCount = x.Comments.Count(), likeCount = x.Likes.Count(), author = x.User.Name };
+
+            var result = new { tag = s, commentCount = commentCount, likeCount = likeCount, posts = jPosts };
+
+            return Json(result, JsonRequestBehavior.AllowGet);
+        }
+
+        /// <summary>
+        /// Gets the page with results of posts posted by an user.
+        /// </summary>
+        /// <param name="id">Author name</param>
+        /// <returns>A list of posts</returns>
+        [Authorize]
+        public ActionResult searchByAuthor(string id)
+        {
+            List<Post> pl = i.GetPostList(id);
+
+            ViewBag.Author = id;
+
+            int commentCount = 0, 
+                likeCount = 0;
+
+            foreach (Post p in pl)
+            {
+                likeCount = likeCount + p.Likes.Count();
+                commentCount = commentCount + p.Comments.Count();
+            }
+
+            ViewBag.Responses = commentCount;
+            ViewBag.Likes = likeCount;
+            ViewBag.Picture = baseUrl + "Files/" + u.GetUserId(id) + "_profile_pic.jpg";
+
+            return View(pl);
+        }
+
+        /// <summary>
+        /// Gets specific post by ID.
+        /// </summary> 
+        /// <param name="id">Post ID</param>
+        /// <returns>Post</returns>
+        [Authorize]
+        public ActionResult viewPost(int id)
+        {
+            ViewBag.Title = "Post";
+
+            ViewBag.Picture = baseUrl + "Files/" + i.GetPost(id).AuthorID + "_profile_pic.jpg";
+
+            // according to whether the user has liked the post or not, present different views
+            if (i.IsPostLiked(id, (int) Session["UserId"]))
+            {
+                ViewBag.isLiked = "like-active-ead";
+            }
+            else
+            {
+                ViewBag.isLiked = "";
+            }
+
+            return View(i.GetPost(id));
+        }
+        
+
+        /// <summary>
+        /// Registers a new post in the database.
+        /// </summary>
+        /// <param name="p">Post content</param>
+        /// <returns>Redirects to the feed page.</returns>    
+        [ValidateInput(false)]
+        [HttpPost]
+        public ActionResult savePost(Post p)
+        {
+            Tag t = null;
+            List<Tag> tList = new List<Tag>();     
+            
+            // get selected tags (comma separated)
+            string tags = Request["Tags"];
+
+            // split them into an array, building the tag instances
+            var tSplit = tags.Split(',');
+
+            // prepare post date
+            DateTime now = DateTime.Now;   
+            p.Date = now;
+
+            foreach (var t1 in tSplit)
+            {                
+                if (!tagRepo.tagExists(t1))
+                {
+                    t = new Tag { Name = t1 };                    
+                }
+                else
+                {
+                    t = tagRepo.GetTag(t1);
+                }
+
+                p.Tags.Add(t);
+            }
+
+            // save post to database
+            i.AddPost(p, (int) Session["UserId"]);            
+
+            return RedirectToAction("feed");
+        }
+
+        /// <summary>
+        /// Loads the page to write a new post.
+        /// </summary>
+        /// <returns>View - NewPost</returns>
+        [Authorize]
+        public ActionResult newPost()
+        {
+            ViewBag.Title = "Submit News";
+
+            return View();
+        }
+
+        /// <summary>
+        /// Helper method for TinyMCE image upload functionality
+        /// </summary>
+        /// <param name="file">Post image</param>
+        /// <returns>JSON containing the image URL</returns>        
+        [HttpPost]
+        public ActionResult uploadImage(HttpPostedFileBase file)
+        {
+            // get posted file
+            string original = Path.GetFileName(file.FileName);
+
+            // only image files are accepted
+            if (!MimeMapping.GetMimeMapping(original).StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+            {
+                return new HttpStatusCodeResult(400);
+            }
+
+            // give the file a unique name, keeping its extension
+            string nome = Guid.NewGuid().ToString("N") + Path.GetExtension(original).ToLowerInvariant();
+
+            // setup save path
+            string nomeFinal = Server.MapPath("~/Files/");
+
+            // save file
+            var path = Path.Combine(nomeFinal, nome);
+            file.SaveAs(path);
+
+            // return URL
+            string urlImagem = baseUrl + "Files/" + nome;
+            var result = new { Location = urlImagem };
+
+            return Json(result, JsonRequestBehavior.AllowGet);
+        }
+    }
+}
