@@ -42,7 +42,9 @@ namespace ead_news.Models
             Tag currentTag = null;
             using (NewsDBEntities ctx = new NewsDBEntities())
             {
-                currentTag = ctx.Tags.Include(m => m.Posts).Include(m => m.Posts.Select(y => y.Likes)).Include(m => m.Posts.Select(y => y.Comments)).Include(m => m.Posts.Select(y => y.Tags)).Include(m => m.Posts.Select(y => y.User)).SingleOrDefault(x => x.Name == tag);
+                // SQLite's EF provider cannot join two collections of the posts in one query (APPLY): the second query fills the tracked posts
+                currentTag = ctx.Tags.Include(m => m.Posts).SingleOrDefault(x => x.Name == tag);
+                PostRepository.Posts(ctx).Where(m => m.Tags.Any(x => x.Name == tag)).Load();
             }
             return currentTag;
         }

@@ -77,7 +77,7 @@ namespace ead_news.Models
             User u = null;
             using (NewsDBEntities ctx = new NewsDBEntities())
             {
-                u = ctx.Users.GroupBy(m => m.Name).Select(g => g.FirstOrDefault()).First(m => m.Name == name);
+                u = ctx.Users.First(m => m.Name == name);
             }
             
             return u.Id;

@@ -1,0 +1,1 @@
+<%@ Application Inherits="ead_news.MvcApplication" %>
