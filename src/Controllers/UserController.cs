@@ -18,6 +18,9 @@ namespace ead_news.Controllers
             this.u = u;
         }
 
+        /// <summary>
+        /// Loads the registration form.
+        /// </summary>
         public ActionResult register()
         {
             return View();
@@ -42,6 +45,9 @@ namespace ead_news.Controllers
             return RedirectToAction("login");
         }
 
+        /// <summary>
+        /// Loads the login form.
+        /// </summary>
         public ActionResult login()
         {
             return View();
