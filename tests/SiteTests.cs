@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using ead_news.Models;
 using Xunit;
 
@@ -20,8 +21,8 @@ namespace ead_news.Tests
             AppDomain.CurrentDomain.SetData("DataDirectory", Path.GetFullPath("../../src/App_Data"));
             Send(client, "User/register", "Name=site_author&Password=pw");
             Send(client, "User/login", "Name=site_author&Password=pw");
-            Send(client, "Post/savePost", "Title=site first&Content=<b>one</b>&Tags=site_news,site_sport");
-            Send(client, "Post/savePost", "Title=site second&Content=two&Tags=site_news");
+            Save("Title=site first&Content=<b>one</b>&Tags=site_news,site_sport");
+            Save("Title=site second&Content=two&Tags=site_news");
             posts = new PostRepository().GetPostList("site_author").ToArray();
             RepositoryTests.LikeAndComment(posts[0].Id, posts[0].AuthorID);
         }
@@ -41,11 +42,16 @@ namespace ead_news.Tests
             return Send(c ?? client, url, form).Content.ReadAsStringAsync().Result;
         }
 
-        static HttpResponseMessage Upload(string fileName)
+        static void Save(string form)
+        {
+            Send(client, "Post/savePost", form + "&__RequestVerificationToken=" + Regex.Match(Text("Post/newPost"), "Token\" type=\"hidden\" value=\"([^\"]*)").Groups[1].Value);
+        }
+
+        static HttpResponseMessage Upload(string fileName, HttpClient c = null)
         {
             MultipartFormDataContent form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 137, 80, 78, 71 }), "file", fileName);
-            return client.PostAsync("Post/uploadImage", form).Result;
+            return (c ?? client).PostAsync("Post/uploadImage", form).Result;
         }
 
         [Fact]
@@ -72,6 +78,9 @@ namespace ead_news.Tests
             Assert.Contains("action=\"/Post/savePost\"", Text("Post/newPost"));
             Assert.Equal(DateTime.Today, posts[1].Date.Date);
             Assert.Equal(posts[0].Tags.Single(t => t.Name == "site_news").Id, posts[1].Tags.Single().Id);
+            Assert.StartsWith("/User/login", Send(NewClient(), "Post/savePost", "Title=site anonymous&Content=x&Tags=x").Headers.Location.OriginalString);
+            Send(client, "Post/savePost", "Title=site forged&Content=x&Tags=x");
+            Assert.Equal(2, new PostRepository().GetPostList("site_author").Count);
         }
 
         [Fact]
@@ -120,13 +129,18 @@ namespace ead_news.Tests
             Assert.StartsWith("{\"Location\":\"http://localhost:57108/Files/", json);
             Assert.True(File.Exists("../../src/Files/" + json.Split('/').Last().TrimEnd('"', '}')));
             Assert.Equal(HttpStatusCode.BadRequest, Upload("notes.txt").StatusCode);
+            Assert.Equal(HttpStatusCode.Redirect, Upload("photo.png", NewClient()).StatusCode);
         }
 
         [Fact]
         public void Delete_removes_the_post_everywhere()
         {
-            Send(client, "Post/savePost", "Title=site gone&Content=x&Tags=site_gone");
+            Save("Title=site gone&Content=x&Tags=site_gone");
             int id = new PostRepository().GetPostList("site_author").Single(p => p.Title == "site gone").Id;
+            HttpClient other = NewClient();
+            Send(other, "User/register", "Name=site_other&Password=pw");
+            Send(other, "User/login", "Name=site_other&Password=pw");
+            Assert.Equal(HttpStatusCode.Forbidden, Send(other, "Post/delete/" + id).StatusCode);
             Assert.Equal("/", Send(client, "Post/delete/" + id).Headers.Location.OriginalString);
             Assert.DoesNotContain("site gone", Text("Post/feed"));
             Assert.DoesNotContain("site gone", Text("Post/searchByAuthor/site_author"));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Web;
+using System.Web.Configuration;
 using System.Web.Mvc;
 using ead_news.Models;
 
@@ -10,7 +11,7 @@ namespace ead_news.Controllers
 {
     public class PostController : Controller
     {
-        private string baseUrl = "http://localhost:57108/";
+        private string baseUrl = WebConfigurationManager.AppSettings["baseUrl"];
 
         private IPost i;
         private IUser u;
@@ -49,6 +50,12 @@ namespace ead_news.Controllers
         [Authorize]
         public ActionResult delete(int id)
         {
+            // only the author may delete a post
+            if (i.GetPost(id).AuthorID != (int) Session["UserId"])
+            {
+                return new HttpStatusCodeResult(403);
+            }
+
             i.DeletePost(id);
 
             return RedirectToAction("feed");
@@ -224,6 +231,8 @@ namespace ead_news.Controllers
         /// </summary>
         /// <param name="p">Post content</param>
         /// <returns>Redirects to the feed page.</returns>    
+        [Authorize]
+        [ValidateAntiForgeryToken]
         [ValidateInput(false)]
         [HttpPost]
         public ActionResult savePost(Post p)
@@ -278,6 +287,7 @@ namespace ead_news.Controllers
         /// </summary>
         /// <param name="file">Post image</param>
         /// <returns>JSON containing the image URL</returns>        
+        [Authorize]
         [HttpPost]
         public ActionResult uploadImage(HttpPostedFileBase file)
         {

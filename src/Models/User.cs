@@ -77,10 +77,10 @@ namespace ead_news.Models
             User u = null;
             using (NewsDBEntities ctx = new NewsDBEntities())
             {
-                u = ctx.Users.First(m => m.Name == name);
+                u = ctx.Users.FirstOrDefault(m => m.Name == name);
             }
             
-            return u.Id;
+            return u == null ? 0 : u.Id;
         }
         public Boolean UsernameExists(string name)
         {
