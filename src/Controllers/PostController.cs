@@ -13,20 +13,20 @@ namespace ead_news.Controllers
     {
         private string baseUrl = WebConfigurationManager.AppSettings["baseUrl"];
 
-        private IPost i;
-        private IUser u;
+        private IPost postRepo;
+        private IUser userRepo;
         private ITag tagRepo;
 
         /// <summary>
         /// Constructor for dependency injection.
         /// </summary>
-        /// <param name="i">IPost implementation dependency</param>
-        /// <param name="u">IUser implementation dependency</param>
+        /// <param name="postRepo">IPost implementation dependency</param>
+        /// <param name="userRepo">IUser implementation dependency</param>
         /// <param name="tagRepo">ITag implementation dependency</param>
-        public PostController(IPost i, IUser u, ITag tagRepo)
+        public PostController(IPost postRepo, IUser userRepo, ITag tagRepo)
         {
-            this.i = i;
-            this.u = u;
+            this.postRepo = postRepo;
+            this.userRepo = userRepo;
             this.tagRepo = tagRepo;
         }
 
@@ -39,7 +39,7 @@ namespace ead_news.Controllers
         {
             ViewBag.Title = "News Feed";
 
-            return View(i.GetPostList());
+            return View(postRepo.GetPostList());
         }
 
         /// <summary>
@@ -51,12 +51,12 @@ namespace ead_news.Controllers
         public ActionResult delete(int id)
         {
             // only the author may delete a post
-            if (i.GetPost(id).AuthorID != (int) Session["UserId"])
+            if (postRepo.GetPost(id).AuthorID != (int) Session["UserId"])
             {
                 return new HttpStatusCodeResult(403);
             }
 
-            i.DeletePost(id);
+            postRepo.DeletePost(id);
 
             return RedirectToAction("feed");
         }
@@ -180,7 +180,7 @@ namespace ead_news.Controllers
         [Authorize]
         public ActionResult searchByAuthor(string id)
         {
-            List<Post> pl = i.GetPostList(id);
+            List<Post> pl = postRepo.GetPostList(id);
 
             ViewBag.Author = id;
 
@@ -195,7 +195,7 @@ namespace ead_news.Controllers
 
             ViewBag.Responses = commentCount;
             ViewBag.Likes = likeCount;
-            ViewBag.Picture = baseUrl + "Files/" + u.GetUserId(id) + "_profile_pic.jpg";
+            ViewBag.Picture = baseUrl + "Files/" + userRepo.GetUserId(id) + "_profile_pic.jpg";
 
             return View(pl);
         }
@@ -210,10 +210,10 @@ namespace ead_news.Controllers
         {
             ViewBag.Title = "Post";
 
-            ViewBag.Picture = baseUrl + "Files/" + i.GetPost(id).AuthorID + "_profile_pic.jpg";
+            ViewBag.Picture = baseUrl + "Files/" + postRepo.GetPost(id).AuthorID + "_profile_pic.jpg";
 
             // according to whether the user has liked the post or not, present different views
-            if (i.IsPostLiked(id, (int) Session["UserId"]))
+            if (postRepo.IsPostLiked(id, (int) Session["UserId"]))
             {
                 ViewBag.isLiked = "like-active-ead";
             }
@@ -222,7 +222,7 @@ namespace ead_news.Controllers
                 ViewBag.isLiked = "";
             }
 
-            return View(i.GetPost(id));
+            return View(postRepo.GetPost(id));
         }
         
 
@@ -265,7 +265,7 @@ namespace ead_news.Controllers
             }
 
             // save post to database
-            i.AddPost(p, (int) Session["UserId"]);            
+            postRepo.AddPost(p, (int) Session["UserId"]);            
 
             return RedirectToAction("feed");
         }

@@ -7,15 +7,15 @@ namespace ead_news.Controllers
 {
     public class UserController : Controller
     {
-        private IUser u;
+        private IUser userRepo;
 
         /// <summary>
         /// Constructor for dependency injection.
         /// </summary>
-        /// <param name="u">IUser implementation dependency</param>
-        public UserController(IUser u)
+        /// <param name="userRepo">IUser implementation dependency</param>
+        public UserController(IUser userRepo)
         {
-            this.u = u;
+            this.userRepo = userRepo;
         }
 
         /// <summary>
@@ -34,13 +34,13 @@ namespace ead_news.Controllers
         [HttpPost]
         public ActionResult register(User user)
         {
-            if (u.UsernameExists(user.Name))
+            if (userRepo.UsernameExists(user.Name))
             {
                 ViewBag.ErrorMessage = "Username already exists!";
                 return View();
             }
 
-            u.AddUser(user);
+            userRepo.AddUser(user);
 
             return RedirectToAction("login");
         }
@@ -65,7 +65,7 @@ namespace ead_news.Controllers
 
             try
             {
-                myUser = u.login(user);
+                myUser = userRepo.login(user);
             }
             catch (Exception)
             {
