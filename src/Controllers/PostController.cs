@@ -247,8 +247,7 @@ namespace ead_news.Controllers
             var tSplit = tags.Split(',');
 
             // prepare post date
-            DateTime now = DateTime.Now;   
-            p.Date = now;
+            p.Date = DateTime.Now;
 
             foreach (var t1 in tSplit)
             {                
@@ -307,8 +306,7 @@ namespace ead_news.Controllers
             string nomeFinal = Server.MapPath("~/Files/");
 
             // save file
-            var path = Path.Combine(nomeFinal, nome);
-            file.SaveAs(path);
+            file.SaveAs(Path.Combine(nomeFinal, nome));
 
             // return URL
             string urlImagem = baseUrl + "Files/" + nome;
