@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Web;
 using System.Web.Configuration;
 using System.Web.Mvc;
@@ -53,7 +54,7 @@ namespace ead_news.Controllers
             // only the author may delete a post
             if (postRepo.GetPost(id).AuthorID != (int) Session["UserId"])
             {
-                return new HttpStatusCodeResult(403);
+                return new HttpStatusCodeResult(HttpStatusCode.Forbidden);
             }
 
             postRepo.DeletePost(id);
@@ -296,7 +297,7 @@ namespace ead_news.Controllers
             // only image files are accepted
             if (!MimeMapping.GetMimeMapping(original).StartsWith("image/", StringComparison.OrdinalIgnoreCase))
             {
-                return new HttpStatusCodeResult(400);
+                return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
 
             // give the file a unique name, keeping its extension
